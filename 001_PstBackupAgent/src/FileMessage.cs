@@ -1,5 +1,5 @@
 using System;
-using Pst_Backup_Agent.Utilities;
+using RegistryEntry = Pst_Backup_Agent.Utilities.RegistryEntry;
 
 namespace Pst_Backup_Agent
 {
