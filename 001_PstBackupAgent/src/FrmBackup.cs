@@ -231,8 +231,9 @@ namespace Pst_Backup_Agent
 				// UpdateUI lands inside the bar.
 				prgBarOverallProgress.Maximum = copyParameters.FilesToCopy.Count * 100;
 
-				// This counts completed copies, not positions in messages. It is the row in
-				// chkLstFilesToBackup and FilesToBackup and the slot in the overall bar.
+				// This counts scheduled files, whether copied, failed or postponed, not positions in
+				// messages. It is the row in chkLstFilesToBackup and FilesToBackup and the slot in
+				// the overall bar.
 				int index = 0;
 				logger.LogEvent (30000, copyParameters.FilesToCopy.Count.ToString () + " PST files to backup.", 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
 				for (int messageIndex = 0; messageIndex < messages.Count; messageIndex++)
@@ -334,7 +335,7 @@ namespace Pst_Backup_Agent
 									{
 										// The .tmp extension is replaced. With Compress set it
 										// becomes .gz, so "a.pst.tmp" becomes "a.pst.gz".
-										string newFilename = Path.ChangeExtension (currentFile, "");
+										string newFilename = Path.ChangeExtension (currentFile, null);
 										if (copyParameters.Compress)
 										{
 											newFilename = Path.ChangeExtension (currentFile, ".gz");
@@ -360,8 +361,6 @@ namespace Pst_Backup_Agent
 
 									// little sleep to let the UI refresh itself.
 									Thread.Sleep (1000);
-
-									index++;
 								}
 								else
 								{
@@ -385,13 +384,19 @@ namespace Pst_Backup_Agent
 							messages[messageIndex].Result = "Postponed due to Wan Policy";
 							logger.LogEvent (30000, messages[messageIndex].LocalPath + " will not be save due to Wan Policy.", 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
 						}
+
+						// Every scheduled file keeps its own row, copied, failed or postponed.
+						index++;
 					}
 				}
 
 				// Hiding the form (simimule a closeing).
-				this.Hide ();
+				this.Invoke (new Action (() =>
+					{
+						this.Hide ();
 
-				btnCancel.Enabled = false;
+						btnCancel.Enabled = false;
+					}));
 
 			}
 			catch (Exception ex)
@@ -732,8 +737,9 @@ namespace Pst_Backup_Agent
 				prgBarOverallProgress.Value = Math.Min (((int)percentageCurrentFile) + (valueOverAllProgression * 100), prgBarOverallProgress.Maximum);
 				if (updateFileList)
 				{
-					chkLstFilesToBackup.SetItemChecked (valueOverAllProgression, true);
+					// The row is relabelled before it is ticked: under Mono, replacing an item clears its tick.
 					chkLstFilesToBackup.Items[valueOverAllProgression] = FilesToBackup[valueOverAllProgression].SourcePath + " : " + DateTime.Today.ToShortDateString ();
+					chkLstFilesToBackup.SetItemChecked (valueOverAllProgression, true);
 					chkLstFilesToBackup.Refresh ();
 				}
 				prgBarOverallProgress.Refresh ();
