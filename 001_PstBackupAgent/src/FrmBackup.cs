@@ -76,6 +76,14 @@ namespace Pst_Backup_Agent
 			// A foreground thread keeps the process alive until the copy loop finishes, even if
 			// the form closes.
 			copyThread.IsBackground = false;
+			// The copy thread reaches the window through Invoke, which fails until the window has a
+			// handle: it is made here, before the thread starts, when files are to be copied and
+			// the window will be shown.
+			if (filesToBackup.Count > 0)
+			{
+				CreateHandle ();
+			}
+
 			// The flag is static, so a cancel already set prevents the copy thread from starting
 			// at all.
 			if (!cancelRequired)
