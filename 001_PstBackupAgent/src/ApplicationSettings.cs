@@ -20,12 +20,6 @@ namespace Pst_Backup_Agent
 
         #region fields
 
-        private static string[] _valueNames = { "ClientID", "FilesAndFoldersDestinationPath", "FilesAndFoldersCompressFiles",
-            "SchedulePolicy", "ScheduleEveryInterval", "ScheduleEveryUnit", "ScheduleWeeklyDay", "ScheduleMonthlyDay",
-            "EventLogActivated", "EventLogSeverity", "ReportingServer", "BackupAgentLogoPath", "BackupAgentDontBackupThroughtWan",
-            "BackupAgentAdditionalSubnets", "BackupAgentSetExclusiveNTFSPermissions", "BackupAgentAdditionalNTFSFullcontrol",
-            "BackupAgentAdditionalNTFSReadWrite" };
-
         private string _registryKey;
 
         /// <summary>
@@ -115,7 +109,7 @@ namespace Pst_Backup_Agent
         {
             foreach (string valueName in gpoSettings._definedValues)
             {
-                PropertyInfo property = GetProperty(valueName);
+                PropertyInfo property = typeof(ApplicationSettings).GetProperty(valueName, BindingFlags.Instance | BindingFlags.NonPublic);
                 property.SetValue(this, property.GetValue(gpoSettings));
             }
         }
@@ -126,24 +120,24 @@ namespace Pst_Backup_Agent
         internal void SaveLocalSettings()
         {
             RegistryKey key = Registry.CurrentUser.CreateSubKey(_registryKey);
-            foreach (string valueName in _valueNames)
+            foreach (PropertyInfo property in typeof(ApplicationSettings).GetProperties(BindingFlags.Instance | BindingFlags.NonPublic))
             {
-                object value = GetProperty(valueName).GetValue(this);
+                // The Is...Define flags are read-only: every writable property is a value.
+                if (!property.CanWrite)
+                {
+                    continue;
+                }
+                object value = property.GetValue(this);
                 if (value is int)
                 {
-                    key.SetValue(valueName, value, RegistryValueKind.DWord);
+                    key.SetValue(property.Name, value, RegistryValueKind.DWord);
                 }
                 else
                 {
-                    key.SetValue(valueName, value.ToString());
+                    key.SetValue(property.Name, value.ToString());
                 }
             }
             key.Close();
-        }
-
-        private PropertyInfo GetProperty(string valueName)
-        {
-            return typeof(ApplicationSettings).GetProperty(valueName, BindingFlags.Instance | BindingFlags.NonPublic);
         }
 
         private object ReadValue(RegistryKey key, string valueName)

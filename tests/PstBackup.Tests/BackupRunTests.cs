@@ -71,12 +71,8 @@ namespace PstBackup.Tests
         public void TheScheduleDecidesWhichFilesAreDue(string policy, string unit, int lastBackupDaysAgo, bool due)
         {
             Registry.SetValue(SettingsKey, "SchedulePolicy", policy);
-            Registry.SetValue(SettingsKey, "ScheduleEveryInterval", policy == "Every" && unit != "Months" ? 7 : 2);
+            Registry.SetValue(SettingsKey, "ScheduleEveryInterval", unit == "Days" ? 7 : 2);
             Registry.SetValue(SettingsKey, "ScheduleEveryUnit", unit);
-            if (unit == "Weeks")
-            {
-                Registry.SetValue(SettingsKey, "ScheduleEveryInterval", 2);
-            }
             Registry.SetValue(SettingsKey, "ScheduleWeeklyDay", 0);
             Registry.SetValue(SettingsKey, "ScheduleMonthlyDay", 1);
 
@@ -181,10 +177,11 @@ namespace PstBackup.Tests
         {
             string record = Path.Combine(Folder, "shutdown.log");
             Environment.SetEnvironmentVariable("SHUTDOWN_LOG", record);
+            System.Reflection.FieldInfo secondsLeft = typeof(FrmShutdownComputer).GetField("secondsLeft", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
             using (FrmShutdownComputer cancelled = new FrmShutdownComputer(new Utilities()))
             {
-                typeof(FrmShutdownComputer).GetField("secondsLeft", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cancelled, 2);
+                secondsLeft.SetValue(cancelled, 2);
                 cancelled.Shown += (sender, e) => Get<Button>(cancelled, "btnCancel").PerformClick();
                 Assert.Equal(DialogResult.Cancel, cancelled.ShowDialog());
             }
@@ -193,7 +190,7 @@ namespace PstBackup.Tests
 
             using (FrmShutdownComputer counted = new FrmShutdownComputer(new Utilities()))
             {
-                typeof(FrmShutdownComputer).GetField("secondsLeft", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(counted, 1);
+                secondsLeft.SetValue(counted, 1);
                 Assert.Equal(DialogResult.OK, counted.ShowDialog());
             }
             for (int i = 0; i < 50 && !File.Exists(record); i++)
