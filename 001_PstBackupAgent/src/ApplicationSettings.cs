@@ -50,7 +50,8 @@ namespace Pst_Backup_Agent
             EventLogActivated = ReadBool(key, "EventLogActivated", false);
             EventLogSeverity = ReadString(key, "EventLogSeverity", "Information");
             ReportingServer = ReadString(key, "ReportingServer", String.Empty);
-            BackupAgentLogoPath = ReadString(key, "BackupAgentLogoPath", String.Empty);
+            // The policy locks the logo only when it names one.
+            BackupAgentLogoPath = ReadString(key, "BackupAgentLogoPath", (source == SourceSettings.Local) ? "Default Logo" : String.Empty);
             BackupAgentDontBackupThroughtWan = ReadBool(key, "BackupAgentDontBackupThroughtWan", true);
             BackupAgentAdditionalSubnets = ReadString(key, "BackupAgentAdditionalSubnets", String.Empty);
             BackupAgentSetExclusiveNTFSPermissions = ReadBool(key, "BackupAgentSetExclusiveNTFSPermissions", false);

@@ -855,6 +855,7 @@ namespace Pst_Backup_Agent
                         Utilities.RegistryEntry regEntry = (Utilities.RegistryEntry)chkLstBxPstFilesToSave.SelectedItem;
                         regEntry.DestinationPath = txtBxDestinationPath.Text;
                         chkLstBxPstFilesToSave.Items[chkLstBxPstFilesToSave.SelectedIndex] = regEntry;
+                        chkLstBxPstFilesToSave.SetItemChecked(chkLstBxPstFilesToSave.SelectedIndex, regEntry.ToBackup);
                     }
                 }
             }
@@ -893,6 +894,7 @@ namespace Pst_Backup_Agent
                 Utilities.RegistryEntry regEntry = (Utilities.RegistryEntry)chkLstBxPstFilesToSave.SelectedItem;
                 regEntry.DestinationPath = txtBxDestinationPath.Text;
                 chkLstBxPstFilesToSave.Items[chkLstBxPstFilesToSave.SelectedIndex] = regEntry;
+                chkLstBxPstFilesToSave.SetItemChecked(chkLstBxPstFilesToSave.SelectedIndex, regEntry.ToBackup);
             }
             catch (Exception)
             {
@@ -1140,6 +1142,7 @@ namespace Pst_Backup_Agent
                 Utilities.RegistryEntry regEntry = (Utilities.RegistryEntry)chkLstBxPstFilesToSave.SelectedItem;
                 regEntry.DestinationPath = txtBxDestinationPath.Text;
                 chkLstBxPstFilesToSave.Items[chkLstBxPstFilesToSave.SelectedIndex] = regEntry;
+                chkLstBxPstFilesToSave.SetItemChecked(chkLstBxPstFilesToSave.SelectedIndex, regEntry.ToBackup);
             }
             catch (Exception)
             {

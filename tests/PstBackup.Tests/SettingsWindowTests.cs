@@ -69,6 +69,7 @@ namespace PstBackup.Tests
             Assert.Equal("True", Registry.GetValue(SettingsKey, "FilesAndFoldersCompressFiles", null));
             Assert.Equal("reports:42000", Registry.GetValue(SettingsKey, "ReportingServer", null));
             Assert.Equal(@"D:\elsewhere", Registry.GetValue(pstKey, "DestinationPath", null));
+            Assert.Equal("True", Registry.GetValue(pstKey, "ToBackup", null));
         }
 
         [Fact]
@@ -136,6 +137,12 @@ namespace PstBackup.Tests
             using (Bitmap bitmap = new Bitmap(40, 20))
             {
                 bitmap.Save(logo, System.Drawing.Imaging.ImageFormat.Png);
+            }
+
+            using (FrmPstBackupAgent form = Open())
+            {
+                Assert.True(Get<CheckBox>(form, "chkBxDisplayLogo").Checked);
+                Assert.Equal("Default Logo", Get<TextBox>(form, "txtBxLogoLocation").Text);
             }
 
             Registry.SetValue(SettingsKey, "BackupAgentLogoPath", logo);
