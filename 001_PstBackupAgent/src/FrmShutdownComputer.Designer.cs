@@ -27,7 +27,6 @@ namespace Pst_Backup_Agent
 		{
 			this.components = new System.ComponentModel.Container ();
 			this.lblMessage = new System.Windows.Forms.Label ();
-			this.btnShutdownNow = new System.Windows.Forms.Button ();
 			this.btnCancel = new System.Windows.Forms.Button ();
 			this.tmrCountdown = new System.Windows.Forms.Timer (this.components);
 			this.SuspendLayout ();
@@ -37,15 +36,6 @@ namespace Pst_Backup_Agent
 			this.lblMessage.Location = new System.Drawing.Point (12, 12);
 			this.lblMessage.Name = "lblMessage";
 			this.lblMessage.Size = new System.Drawing.Size (356, 48);
-			//
-			// btnShutdownNow
-			//
-			this.btnShutdownNow.Location = new System.Drawing.Point (172, 70);
-			this.btnShutdownNow.Name = "btnShutdownNow";
-			this.btnShutdownNow.Size = new System.Drawing.Size (110, 24);
-			this.btnShutdownNow.Text = "Shut down now";
-			this.btnShutdownNow.UseVisualStyleBackColor = true;
-			this.btnShutdownNow.Click += new System.EventHandler (this.btnShutdownNow_Click);
 			//
 			// btnCancel
 			//
@@ -67,7 +57,6 @@ namespace Pst_Backup_Agent
 			this.CancelButton = this.btnCancel;
 			this.ClientSize = new System.Drawing.Size (380, 106);
 			this.Controls.Add (this.btnCancel);
-			this.Controls.Add (this.btnShutdownNow);
 			this.Controls.Add (this.lblMessage);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
@@ -80,7 +69,6 @@ namespace Pst_Backup_Agent
 		}
 
 		private System.Windows.Forms.Label lblMessage;
-		private System.Windows.Forms.Button btnShutdownNow;
 		private System.Windows.Forms.Button btnCancel;
 		private System.Windows.Forms.Timer tmrCountdown;
 	}

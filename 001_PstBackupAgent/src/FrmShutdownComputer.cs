@@ -6,7 +6,7 @@ namespace Pst_Backup_Agent
 {
 	/// <summary>
 	/// Counts down before shutting the computer down, once the backup is finished. The user can
-	/// shut down at once or cancel.
+	/// cancel.
 	/// </summary>
 	public partial class FrmShutdownComputer : Form
 	{
@@ -37,11 +37,6 @@ namespace Pst_Backup_Agent
 			{
 				UpdateCountdown ();
 			}
-		}
-
-		private void btnShutdownNow_Click (object sender, EventArgs e)
-		{
-			ShutdownComputer ();
 		}
 
 		private void btnCancel_Click (object sender, EventArgs e)

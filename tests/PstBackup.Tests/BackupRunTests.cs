@@ -116,20 +116,33 @@ namespace PstBackup.Tests
             {
                 big.SetLength(64L * 1024 * 1024);
             }
+            string destination = Path.Combine(Folder, "dest");
             Utilities.RegistryEntry entry = new Utilities.RegistryEntry(source);
-            entry.DestinationPath = Path.Combine(Folder, "dest");
+            entry.DestinationPath = destination;
 
-            // The copy thread is already running when the window shows: the click lands while
-            // the first megabyte is written to the .tmp file, or before.
+            // Cancel is clicked once the partial .tmp file is in the destination folder.
+            bool clickedOnTmpFile = false;
             using (FrmBackup form = new FrmBackup())
             {
-                form.Shown += (sender, e) => Get<Button>(form, "btnCancel").PerformClick();
+                System.Windows.Forms.Timer wait = new System.Windows.Forms.Timer { Interval = 10 };
+                DateTime deadline = DateTime.Now.AddSeconds(20);
+                wait.Tick += (sender, e) =>
+                {
+                    clickedOnTmpFile = Directory.Exists(destination) && Directory.GetFiles(destination, "*.tmp").Length > 0;
+                    if (clickedOnTmpFile || DateTime.Now > deadline)
+                    {
+                        wait.Stop();
+                        Get<Button>(form, "btnCancel").PerformClick();
+                    }
+                };
+                form.Shown += (sender, e) => wait.Start();
                 form.Backup(new List<Utilities.RegistryEntry> { entry }, new List<Utilities.RegistryEntry>(), new ApplicationSettings(ApplicationSettings.SourceSettings.Local));
                 form.ShowDialog();
                 Get<Thread>(form, "copyThread").Join();
+                wait.Dispose();
             }
-            Assert.True(Directory.Exists(Path.Combine(Folder, "dest")));
-            Assert.Empty(Directory.GetFiles(Path.Combine(Folder, "dest")));
+            Assert.True(clickedOnTmpFile);
+            Assert.Empty(Directory.GetFiles(destination));
         }
 
         [Fact]
