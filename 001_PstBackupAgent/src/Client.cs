@@ -100,7 +100,11 @@ namespace Pst_Backup_Agent
 
         void IDisposable.Dispose()
         {
-            Disconnect();
+            // After Disconnect, or without Connect, there is no socket left to close.
+            if (_clientSocket != null)
+            {
+                Disconnect();
+            }
         }
     }
 }

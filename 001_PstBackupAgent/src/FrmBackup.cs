@@ -301,10 +301,12 @@ namespace Pst_Backup_Agent
 									string filename = new FileInfo (messages[messageIndex].LocalPath).Name;
 									// CopyFile closes this GZipStream, which writes the gzip
 									// trailer. Only then is the .gz file complete for the reopen
-									// below.
-									Stream compressFileStream = new GZipStream (File.Create (tempPath + filename + ".gz"), CompressionMode.Compress);
-									logger.LogEvent (30000, "Starting to Compress : " + messages[messageIndex].LocalPath, 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
-									CopyFile (fileToCompress, compressFileStream, index, true, false);
+									// below. The using closes it when CopyFile throws.
+									using (Stream compressFileStream = new GZipStream (File.Create (tempPath + filename + ".gz"), CompressionMode.Compress))
+									{
+										logger.LogEvent (30000, "Starting to Compress : " + messages[messageIndex].LocalPath, 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
+										CopyFile (fileToCompress, compressFileStream, index, true, false);
+									}
 									// From here the destination receives the compressed bytes. The
 									// original source stream was already closed by CopyFile.
 									fileToCompress = new FileStream (tempPath + filename + ".gz", FileMode.Open);
@@ -439,7 +441,11 @@ namespace Pst_Backup_Agent
 			// This deletes the parent of the temporary folder, not just the folder itself.
 			Utilities.DeleteFolder (di.Parent.FullName);
 
-			DialogResult = System.Windows.Forms.DialogResult.OK;
+			// A cancelled run keeps the Abort result set by AbortCopy.
+			if (!cancelRequired)
+			{
+				DialogResult = System.Windows.Forms.DialogResult.OK;
+			}
 		}
 
 		private void CopyFile (Stream sourceFile, Stream outputFile, int index, bool compress, bool copyCompressed)
@@ -523,24 +529,27 @@ namespace Pst_Backup_Agent
 										 , (isoParameters.ServerName.Length - tmpStr.Length) - 1), out serverPort))
 				{
 					logger.LogEvent (30000, "Server port is : " + serverPort.ToString (), 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
-					Client client = new Client (tmpStr, serverPort);
-					client.Connect ();
-
-					// Send all message stored within the staging folder.
-					foreach (FileInfo fileInf in stagingFolder.GetFiles ())
+					// The using closes the connection when sending or reading a message throws.
+					using (Client client = new Client (tmpStr, serverPort))
 					{
-						StreamReader reader = fileInf.OpenText ();
-						string text = reader.ReadToEnd ();
-						reader.Close ();
+						client.Connect ();
 
-						client.SendMessage (text);
+						// Send all message stored within the staging folder.
+						foreach (FileInfo fileInf in stagingFolder.GetFiles ())
+						{
+							StreamReader reader = fileInf.OpenText ();
+							string text = reader.ReadToEnd ();
+							reader.Close ();
 
-						// A file is deleted only after SendMessage returns. If sending fails, the
-						// remaining files stay staged for the next run.
-						fileInf.Delete ();
+							client.SendMessage (text);
+
+							// A file is deleted only after SendMessage returns. If sending fails, the
+							// remaining files stay staged for the next run.
+							fileInf.Delete ();
+						}
+
+						client.Disconnect ();
 					}
-
-					client.Disconnect ();
 				}
 				else
 				{
@@ -677,17 +686,17 @@ namespace Pst_Backup_Agent
 					sw.WriteLine ("<Client id=" + '"' + clientID
 								  + '"' + " ClientVersion=\"" + version.ToString ()
 								  + '"' + " Date=\"" + DateTime.Now.ToUniversalTime ().ToString () + '"' + "/>");
-					sw.WriteLine ("<ComputerName>" + computerName + "</ComputerName>");
-					sw.WriteLine ("<UserName>" + logon + "</UserName>");
+					sw.WriteLine ("<ComputerName>" + System.Security.SecurityElement.Escape (computerName) + "</ComputerName>");
+					sw.WriteLine ("<UserName>" + System.Security.SecurityElement.Escape (logon) + "</UserName>");
 
 					foreach (FileMessage message in messages)
 					{
 						sw.WriteLine ("<File>");
-						sw.WriteLine ("<LocalPath>" + message.LocalPath + "</LocalPath>");
-						sw.WriteLine ("<RemotePath>" + message.RemotePath + "</RemotePath>");
+						sw.WriteLine ("<LocalPath>" + System.Security.SecurityElement.Escape (message.LocalPath) + "</LocalPath>");
+						sw.WriteLine ("<RemotePath>" + System.Security.SecurityElement.Escape (message.RemotePath) + "</RemotePath>");
 						sw.WriteLine ("<Backup>" + message.Backup.ToString () + "</Backup>");
 						sw.WriteLine ("<ScheduledForBackup>" + message.ScheduledForBackup.ToString () + "</ScheduledForBackup>");
-						sw.WriteLine ("<Result>" + message.Result + "</Result>");
+						sw.WriteLine ("<Result>" + System.Security.SecurityElement.Escape (message.Result) + "</Result>");
 						sw.WriteLine ("<Size>" + message.Size.ToString () + "</Size>");
 						sw.WriteLine ("<CompressedSize>" + message.CompressedSize.ToString () + "</CompressedSize>");
 						sw.WriteLine ("<Compressed>" + message.Compressed.ToString () + "</Compressed>");

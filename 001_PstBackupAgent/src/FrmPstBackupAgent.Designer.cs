@@ -468,7 +468,7 @@ namespace Pst_Backup_Agent
             txtBxLogoLocation.Enabled = chkBxDisplayLogo.Checked && String.IsNullOrEmpty(_gpoSettings.BackupAgentLogoPath);
             btnBrowseLogo.Enabled = chkBxDisplayLogo.Checked && String.IsNullOrEmpty(_gpoSettings.BackupAgentLogoPath);
             chkBxDontBackupOverWan.Enabled = !_gpoSettings.IsBackupAgentDontBackupThroughtWanDefine;
-            txtBxAdditionalSubnets.Enabled = !_gpoSettings.IsBackupAgentAdditionalSubnetsDefine;
+            txtBxAdditionalSubnets.Enabled = chkBxDontBackupOverWan.Checked && !_gpoSettings.IsBackupAgentAdditionalSubnetsDefine;
         }
 
         private void SetScheduleUI(string radioButtonName)

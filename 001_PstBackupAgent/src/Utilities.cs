@@ -154,8 +154,10 @@ namespace Pst_Backup_Agent
                 {
                     // Failures, such as an event source that cannot be used, are swallowed so
                     // logging never interrupts the caller.
-                    EventLog log = new EventLog(logName, ".", sourceName);
-                    log.WriteEntry(message, eventType, eventID);
+                    using (EventLog log = new EventLog(logName, ".", sourceName))
+                    {
+                        log.WriteEntry(message, eventType, eventID);
+                    }
                 }
             }
             catch (Exception) { }
@@ -357,7 +359,11 @@ namespace Pst_Backup_Agent
                 string remotehost = GetHostName(destination);
 
                 // Send ping request
-                PingReply reply = pingSender.Send(remotehost, 3000); // 3s timeout
+                PingReply reply;
+                using (pingSender)
+                {
+                    reply = pingSender.Send(remotehost, 3000); // 3s timeout
+                }
 
                 // A timeout or any non-success status skips to the final return true.
                 if (reply.Status == IPStatus.Success)
@@ -490,6 +496,7 @@ namespace Pst_Backup_Agent
 
                 // Get IP address from client endpoint
                 localAddress = _endPoint.Address;
+                _mySocket.Close();
                 // Callers receive null here, or null after any exception, and must handle it.
                 if (localAddress.AddressFamily != AddressFamily.InterNetwork)
                 {

@@ -100,22 +100,24 @@ namespace Setup_Pst_Backup_2013
                 // The plain path is read first; on a 64-bit OS a 32-bit process is redirected
                 // there to Wow6432Node anyway, so the second path covers a 64-bit process finding
                 // a 32-bit install.
-                RegistryKey outlookRegistry = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Office\\15.0\\Outlook\\InstallRoot", false);
-                RegistryKey outlookRegistryWow6432Node = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Office\\15.0\\Outlook\\InstallRoot", false);
-                
-                if (outlookRegistry != null)
+                // The keys are closed on every path, including the early returns and an exception.
+                using (RegistryKey outlookRegistry = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Office\\15.0\\Outlook\\InstallRoot", false))
+                using (RegistryKey outlookRegistryWow6432Node = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Office\\15.0\\Outlook\\InstallRoot", false))
                 {
-                    String outlookPath = String.Empty;
-                    outlookPath = (String)outlookRegistry.GetValue("Path");
-                    if (!String.IsNullOrEmpty(outlookPath))
-                        return true;
-                }
-                else if (outlookRegistryWow6432Node != null)
-                {
-                    String outlookPath = String.Empty;
-                    outlookPath = (String)outlookRegistryWow6432Node.GetValue("Path");
-                    if (!String.IsNullOrEmpty(outlookPath))
-                        return true;
+                    if (outlookRegistry != null)
+                    {
+                        String outlookPath = String.Empty;
+                        outlookPath = (String)outlookRegistry.GetValue("Path");
+                        if (!String.IsNullOrEmpty(outlookPath))
+                            return true;
+                    }
+                    else if (outlookRegistryWow6432Node != null)
+                    {
+                        String outlookPath = String.Empty;
+                        outlookPath = (String)outlookRegistryWow6432Node.GetValue("Path");
+                        if (!String.IsNullOrEmpty(outlookPath))
+                            return true;
+                    }
                 }
             }
             catch (Exception ex)
