@@ -19,7 +19,7 @@ Microsoft.Win32.Registry.SetValue(k, "DestinationPath", e("PST_DEST"));
 Microsoft.Win32.Registry.SetValue(k, "ToBackup", "True");
 if (e("PST_LAST") != "") Microsoft.Win32.Registry.SetValue(k, "LastSuccessfulBackup", e("PST_LAST"));' ;;
 save)
-    mono "$here/../001_PstBackupAgent/src/bin/Debug/net48/Pst Backup Agent.exe" -save ;;
+    mono "$here/../PstBackupAgent/bin/Debug/net48/Pst Backup Agent.exe" -save ;;
 *)
     sed -n '2,8p' "$0"; exit 1 ;;
 esac
