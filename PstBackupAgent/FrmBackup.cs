@@ -506,7 +506,7 @@ namespace Pst_Backup_Agent
 
 		private void SendMessagesToServer (object parameters)
 		{
-			CopyParameters isoParameters = (CopyParameters)parameters;
+			CopyParameters copyParameters = (CopyParameters)parameters;
 
 			DirectoryInfo stagingFolder = new DirectoryInfo (Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), @"Pst Backup 2013\Messages"));
 
@@ -516,21 +516,21 @@ namespace Pst_Backup_Agent
 
 			// The order matters: trim old messages, store this run's message, then send everything
 			// in the folder, including messages left from earlier runs that could not be sent.
-			SaveMessage (messages, isoParameters.ClientId, stagingFolder);
+			SaveMessage (messages, copyParameters.ClientId, stagingFolder);
 
 			try
 			{
 				// Get Server Name or IP address and Port from the full string
-				string tmpStr = isoParameters.ServerName.Substring (0
-									, isoParameters.ServerName.IndexOf (':'));
-				logger.LogEvent (30000, "Server Name is " + tmpStr, 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
+				string serverName = copyParameters.ServerName.Substring (0
+									, copyParameters.ServerName.IndexOf (':'));
+				logger.LogEvent (30000, "Server Name is " + serverName, 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
 				int serverPort;
-				if (int.TryParse (isoParameters.ServerName.Substring (isoParameters.ServerName.IndexOf (':') + 1
-										 , (isoParameters.ServerName.Length - tmpStr.Length) - 1), out serverPort))
+				if (int.TryParse (copyParameters.ServerName.Substring (copyParameters.ServerName.IndexOf (':') + 1
+										 , (copyParameters.ServerName.Length - serverName.Length) - 1), out serverPort))
 				{
 					logger.LogEvent (30000, "Server port is : " + serverPort.ToString (), 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
 					// The using closes the connection when sending or reading a message throws.
-					using (Client client = new Client (tmpStr, serverPort))
+					using (Client client = new Client (serverName, serverPort))
 					{
 						client.Connect ();
 
@@ -553,7 +553,7 @@ namespace Pst_Backup_Agent
 				}
 				else
 				{
-					logger.LogEvent (20013, "Unable to parse ServerName and ServerPort. " + isoParameters.ServerName, 3, EventLogEntryType.Error, "Application", "Pst Backup 2013");
+					logger.LogEvent (20013, "Unable to parse ServerName and ServerPort. " + copyParameters.ServerName, 3, EventLogEntryType.Error, "Application", "Pst Backup 2013");
 				}
 			}
 			catch (SocketException ex)

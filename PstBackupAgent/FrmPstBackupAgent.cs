@@ -63,9 +63,9 @@ namespace Pst_Backup_Agent
             // Update the PstBackupAgent UI with the default settings
             FrmPstBackupAgent_Load(null, null);
 
-            // Determine Advanced Alternate notification list
-            List<Utilities.RegistryEntry> ConfiguredPstList = new List<Utilities.RegistryEntry>();
-            List<Utilities.RegistryEntry> SafePstList = new List<Utilities.RegistryEntry>();
+            // Sort the PST files into those to back up and those to leave
+            List<Utilities.RegistryEntry> pstFilesToBackup = new List<Utilities.RegistryEntry>();
+            List<Utilities.RegistryEntry> pstFilesToNotBackup = new List<Utilities.RegistryEntry>();
 
             foreach (Utilities.RegistryEntry regEntry in chkLstBxPstFilesToSave.Items)
             {
@@ -77,22 +77,22 @@ namespace Pst_Backup_Agent
                     if (!String.IsNullOrEmpty(regEntry.DestinationPath) || !String.IsNullOrEmpty(_localSettings.FilesAndFoldersDestinationPath))
                     {
                         logger.LogEvent(30000, regEntry.SourcePath + " is enlisted for a backup.", 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
-                        ConfiguredPstList.Add(regEntry);
+                        pstFilesToBackup.Add(regEntry);
                     }
                     else
                     {
                         logger.LogEvent(10000, regEntry.SourcePath + " will be ignored because no Destination Folder have been specified.", 2, EventLogEntryType.Warning, "Application", "Pst Backup 2013");
-                        SafePstList.Add(regEntry);
+                        pstFilesToNotBackup.Add(regEntry);
                     }
                 }
                 else
                 {
                     logger.LogEvent(30000, regEntry.SourcePath + " is not enlisted for a backup.", 0, EventLogEntryType.Information, "Application", "Pst Backup 2013");
-                    SafePstList.Add(regEntry);
+                    pstFilesToNotBackup.Add(regEntry);
                 }
             }
 
-            // Call BackupPSTFiles from FrmBackup
+            // Call Backup from FrmBackup
             FrmBackup frmBackup = new FrmBackup();
 
             if (!String.IsNullOrEmpty(_localSettings.BackupAgentLogoPath))
@@ -122,10 +122,10 @@ namespace Pst_Backup_Agent
             }
 
 
-            frmBackup.Backup(ConfiguredPstList, SafePstList, _localSettings);
+            frmBackup.Backup(pstFilesToBackup, pstFilesToNotBackup, _localSettings);
 
-            // Display Advanced Alternate notification UI if at least one file was saved.
-            if (ConfiguredPstList.Count > 0)
+            // Display the progress window if at least one file is to be saved.
+            if (pstFilesToBackup.Count > 0)
             {
                 frmBackup.ShowDialog();
             }
@@ -635,7 +635,7 @@ namespace Pst_Backup_Agent
         /// </summary>
         private void SavePSTFilesSettings()
         {
-            // Save all setttings from Advanced Alert notification list
+            // Save the settings of every file in the PST files list
             try
             {
                 // Write modifications to local registry for checked listbox items
@@ -1000,7 +1000,7 @@ namespace Pst_Backup_Agent
             Close();
         }
 
-        private void txtBxReportingFilename_Click(object sender, EventArgs e)
+        private void txtBxReportingServerName_Click(object sender, EventArgs e)
         {
             txtBxReportingServerName.SelectAll();
         }
@@ -1495,7 +1495,7 @@ namespace Pst_Backup_Agent
             // 
             resources.ApplyResources(this.txtBxReportingServerName, "txtBxReportingServerName");
             this.txtBxReportingServerName.Name = "txtBxReportingServerName";
-            this.txtBxReportingServerName.Click += new System.EventHandler(this.txtBxReportingFilename_Click);
+            this.txtBxReportingServerName.Click += new System.EventHandler(this.txtBxReportingServerName_Click);
             this.txtBxReportingServerName.TextChanged += new System.EventHandler(this.txtBxReportingServerName_TextChanged);
             this.txtBxReportingServerName.Enter += new System.EventHandler(this.txtBxReportingServerName_Enter);
             // 

@@ -276,11 +276,11 @@ namespace Pst_Backup_Agent
             string _filename = string.Empty;
             try
             {
-                FileInfo scrFileInfo = new FileInfo(fullpath);
+                FileInfo sourceFileInfo = new FileInfo(fullpath);
                 // A path to a missing file, or an invalid path, yields an empty string.
-                if (scrFileInfo.Exists)
+                if (sourceFileInfo.Exists)
                 {
-                    _filename = scrFileInfo.Name;
+                    _filename = sourceFileInfo.Name;
                 }
             }
             catch (Exception) { }
