@@ -83,7 +83,7 @@ namespace Pst_Backup_Agent
             else
             {
                 //Socket is not connected so fail.
-                throw new SocketException(10057);
+                throw new SocketException((int)SocketError.NotConnected);
             }
         }
 

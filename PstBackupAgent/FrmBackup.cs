@@ -616,8 +616,7 @@ namespace Pst_Backup_Agent
 					files.Add (info);
 				}
 
-				Comparison<FileInfo> fileComparer = FileComparer;
-				files.Sort (fileComparer);
+				files.Sort (FileComparer);
 
 				// Files are sorted oldest first and the older half is deleted. For example, 7
 				// files lose the 3 oldest. A single file would give a count of 0 to delete, so

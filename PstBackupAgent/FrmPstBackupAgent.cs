@@ -432,7 +432,7 @@ namespace Pst_Backup_Agent
         private void SetDefaultLogo()
         {
             txtBxLogoLocation.Text = "Default Logo";
-            txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
             txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
             pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
         }
@@ -961,13 +961,13 @@ namespace Pst_Backup_Agent
                 if (String.IsNullOrEmpty(txtBxLogoLocation.Text) || !System.IO.File.Exists(txtBxLogoLocation.Text))
                 {
                     txtBxLogoLocation.Text = "Default Logo";
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
                     pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
                 }
                 else
                 {
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Regular))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.Black;
                 }
             }
@@ -982,7 +982,7 @@ namespace Pst_Backup_Agent
 
         private void txtBxLogoLocation_TextChanged(object sender, EventArgs e)
         {
-            txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Regular))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
             txtBxLogoLocation.ForeColor = System.Drawing.Color.Black;
 
             ValidateData();
@@ -1060,13 +1060,13 @@ namespace Pst_Backup_Agent
                 if (String.IsNullOrEmpty(txtBxLogoLocation.Text))
                 {
                     txtBxLogoLocation.Text = "Default Logo";
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
                     pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
                 }
                 else
                 {
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Regular))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.Black;
 
                     try
@@ -1077,7 +1077,7 @@ namespace Pst_Backup_Agent
                     catch (Exception)
                     {
                         txtBxLogoLocation.Text = "Default Logo";
-                        txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                        txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                         txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
                         pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
                     }
@@ -1094,13 +1094,13 @@ namespace Pst_Backup_Agent
                 if (String.IsNullOrEmpty(txtBxLogoLocation.Text) || !System.IO.File.Exists(txtBxLogoLocation.Text))
                 {
                     txtBxLogoLocation.Text = "Default Logo";
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
                     pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
                 }
                 else
                 {
-                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Regular))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                    txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
                     txtBxLogoLocation.ForeColor = System.Drawing.Color.Black;
 
                     try
@@ -1111,7 +1111,7 @@ namespace Pst_Backup_Agent
                     catch (Exception)
                     {
                         txtBxLogoLocation.Text = "Default Logo";
-                        txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, ((System.Drawing.FontStyle)((System.Drawing.FontStyle.Italic))), System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+                        txtBxLogoLocation.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, 0);
                         txtBxLogoLocation.ForeColor = System.Drawing.Color.DarkGray;
                         pctBxLogo.Image = Properties.Resources.Pst_Backup_2013_128X128;
                     }

@@ -216,7 +216,7 @@ namespace Pst_Backup_Agent
                 _registryEntry.FullRegistryPath = subKey.Name;
                 _registryEntry.SourcePath = subKey.GetValue("SourcePath").ToString();
                 _registryEntry.DestinationPath = subKey.GetValue("DestinationPath").ToString();
-                _registryEntry.ToBackup = subKey.GetValue("ToBackup").ToString().ToLower() == "true" ? true : false;
+                _registryEntry.ToBackup = subKey.GetValue("ToBackup").ToString().ToLower() == "true";
                 // Convert.ToDateTime parses with the current culture, so the stored text must
                 // match the format of the machine's locale.
                 _registryEntry.LastSuccessfulBackup = Convert.ToDateTime(subKey.GetValue("LastSuccessfulBackup").ToString());

@@ -106,15 +106,13 @@ namespace Setup_Pst_Backup_2013
                 {
                     if (outlookRegistry != null)
                     {
-                        String outlookPath = String.Empty;
-                        outlookPath = (String)outlookRegistry.GetValue("Path");
+                        String outlookPath = (String)outlookRegistry.GetValue("Path");
                         if (!String.IsNullOrEmpty(outlookPath))
                             return true;
                     }
                     else if (outlookRegistryWow6432Node != null)
                     {
-                        String outlookPath = String.Empty;
-                        outlookPath = (String)outlookRegistryWow6432Node.GetValue("Path");
+                        String outlookPath = (String)outlookRegistryWow6432Node.GetValue("Path");
                         if (!String.IsNullOrEmpty(outlookPath))
                             return true;
                     }
